@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Builds a hinged chain of segment bodies between two tips and draws it as a line each frame.

@@ -346,7 +346,7 @@ public class UnimPlayer : Unim
 			animationSequenceByAnimationFlag = new Dictionary<string, AnimationFrameSequence>();
 
 			//Get coordinates from "Unim Flags Unity Path Assets" text asset files.
-			string assetPath = AssetPath.ConvertToResourcesPath(Path.ChangeExtension(filePath, null));
+			string assetPath = AssetPath.ConvertToResourcesPath(System.IO.Path.ChangeExtension(filePath, null));
 			TextAsset unimFlags = Resources.Load<TextAsset>(assetPath);
 
 			//Internal handling of non included unim coordinates and sprite sheet textures.

@@ -1,0 +1,8 @@
+public enum CircuitState
+{
+    IDLE,
+    CONNECTED,
+    ACTIVE,
+    DAMAGED,
+    REPAIRING
+}

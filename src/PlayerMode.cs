@@ -1,0 +1,5 @@
+public enum PlayerMode
+{
+    SOLO,
+    COOP
+}
