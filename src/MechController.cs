@@ -194,12 +194,12 @@ public class MechController : MonoBehaviour
             if (GetMoveVelocity() > 0)
             {
                 // The walk frame rate scales with the move level, e.g. level 2 gives 300 * 2 / 2 =
-                // 300. The cast truncates fractional levels before the multiply.
-                mBodyAnimator.SetFrameRate(300 * (int)GetActionLevel(Actions.MOVE_RIGHT) / 2);
+                // 300 and level 0.5 gives 75. The cast truncates the product, not the level.
+                mBodyAnimator.SetFrameRate((int)(300 * GetActionLevel(Actions.MOVE_RIGHT) / 2));
             }
             else if (GetMoveVelocity() < 0)
             {
-                mBodyAnimator.SetFrameRate(300 * (int)GetActionLevel(Actions.MOVE_LEFT) / 2);
+                mBodyAnimator.SetFrameRate((int)(300 * GetActionLevel(Actions.MOVE_LEFT) / 2));
             }
         }
         else
@@ -485,8 +485,6 @@ public class MechController : MonoBehaviour
                 mGunAnimator.PlayAnimation("EnabledLoop", UnimPlayer.PlayType.Loop);
             }
 
-            // timeSinceShot is also advanced by UpdateGrenadeArmState, so it grows twice per frame
-            // and the real gun cooldown is half the tuned period.
             if(timeSinceShot >= GetBulletCooldown())
             {
                 mGunAnimator.PlayAnimation("Shoot", UnimPlayer.PlayType.PlayOnce);
@@ -513,9 +511,6 @@ public class MechController : MonoBehaviour
 
     private void UpdateGrenadeArmState()
     {
-        //Increment Timer
-        timeSinceShot += TimeScaleManager.getInstance().GetDeltaTime();
-
         if (mGrenadeState == GrenadeArmState.Idle)
         {
             if (GetActionLevel(Actions.GRENADE) == 0)

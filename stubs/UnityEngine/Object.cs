@@ -66,6 +66,21 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The active components of this type in the scene.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Component
+        {
+            var found = new List<T>();
+            foreach (GameObject go in EngineLoop.Objects())
+            {
+                T c = go.GetComponent<T>();
+                if (c != null && go.activeInHierarchy)
+                {
+                    found.Add(c);
+                }
+            }
+            return found.ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
@@ -137,7 +152,7 @@ namespace UnityEngine
                     bool engineType = type.Assembly == typeof(Object).Assembly;
                     foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || f.IsInitOnly)
+                        if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly)
                         {
                             continue;
                         }
