@@ -33,7 +33,7 @@ public class Session
     /// <summary>Drags the mouse on the board from one world position to another and lets go.</summary>
     public void Drag(Vector2 from, Vector2 to)
     {
-        Play("1 " + At(from) + " Mouse0", "2 " + At(to) + " Mouse0", "1 " + At(to));
+        Play("1 " + At(from) + " Mouse0", "2 " + At(to) + " Mouse0", "2 " + At(to));
     }
 
     public void Click(Vector2 at)
