@@ -198,9 +198,9 @@ public static class LevelScene
 
         GameObject body = Object("BodySprite", mech);
         Unim(body, "MechBody");
-        GameObject gunArm = Object("GunArm", body, 0.3f, 0.2f);
+        GameObject gunArm = Object("GunArm", body, 0.3f, 0f);
         Unim(Object("GunArmSprite", gunArm), "MechGunArm");
-        GameObject gunBarrel = Object("GunBarrel", gunArm, 1.0f, 0.1f);
+        GameObject gunBarrel = Object("GunBarrel", gunArm, 1.0f, -0.1f);
         controller.gunBlastPS = Object("GunBlastPS", gunBarrel).AddComponent<ParticleSystem>();
         GameObject grenadeArm = Object("GrenadeArm", body, -0.2f, 0.4f);
         Unim(Object("GrenadeArmSprite", grenadeArm), "MechGrenadeArm");
@@ -257,7 +257,7 @@ public static class LevelScene
     static GameObject EnemyPrefab()
     {
         GameObject projectile = Prefab("EnemyProjectile", "EnemyAttack");
-        Body(projectile, 0.5f);
+        Body(projectile, 0.6f);
         Circle(projectile, 0.2f, true);
         projectile.AddComponent<EnemyProjectileController>();
 
@@ -273,7 +273,7 @@ public static class LevelScene
         controller.moveSpeed = 3f;
         Unim(Object("Sprite", enemy), "Enemy");
         Object("GunBarrel", enemy, 0.6f, 0.2f);
-        Box(Object("Collider", enemy, 0f, 0f, "Enemy"), 1f, 1.2f);
+        Box(Object("Collider", enemy, 0f, 0f, "Enemy"), 1f, 1.4f);
         return enemy;
     }
 }

@@ -98,7 +98,7 @@ public class Session
     public static EnemyController Enemy(float x)
     {
         EnemyController enemy = Find<EnemySpawnerController>("SpawnerLeft").SpawnEnemy();
-        enemy.transform.position = new Vector3(x, 0.6f, 0f);
+        enemy.transform.position = new Vector3(x, 0.7f, 0f);
         return enemy;
     }
 }
