@@ -133,7 +133,7 @@ public class MechTests
         s.Play("5", "70 Fire1");
         Assert.Contains("Repairing <Core Alpha> at 75%", s.Screen);
         Assert.Equal(0.8f, core.GetHealthPerc(), 2);
-        Assert.True(GameObject.Find("Mech").transform.Find("PlayerRepairPs").gameObject.activeSelf);
+        Assert.True(GameObject.Find("Mech").transform.Find("PlayerRepairPs").gameObject.activeInHierarchy);
     }
 
     [Fact]

@@ -12,10 +12,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -26,16 +22,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return (Transform)m_components[0]; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
-        public bool activeSelf
-        {
-            get { return m_activeSelf; }
         }
 
         public bool activeInHierarchy

@@ -66,11 +66,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            System.Console.Error.WriteLine(message);
-        }
-
         public static void LogWarning(object message)
         {
             System.Console.Error.WriteLine("Warning: " + message);

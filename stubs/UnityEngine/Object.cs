@@ -52,11 +52,6 @@ namespace UnityEngine
             return o != null;
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         /// <summary>Takes effect at the end of the frame, as in Unity.</summary>
         public static void Destroy(Object obj)
         {

@@ -142,7 +142,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public GameObject gameObject;
-        public Collider2D collider;
         public ContactPoint2D[] contacts;
     }
 
@@ -361,7 +360,7 @@ namespace UnityEngine
 
         private static Collision2D Contact(Collider2D other, Vector2 normal, Vector2 point)
         {
-            return new Collision2D { gameObject = other.gameObject, collider = other, contacts = new[] { new ContactPoint2D { normal = normal, point = point } } };
+            return new Collision2D { gameObject = other.gameObject, contacts = new[] { new ContactPoint2D { normal = normal, point = point } } };
         }
 
         /// <summary>The message goes to the collider's object and, where different, to its body's object.</summary>
