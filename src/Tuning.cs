@@ -8,8 +8,8 @@ public static class Tuning
     public const float DASH_DURATION = 0.3f;
     public const float INVICIBILITY_TIME = 2.0f;
     public const float CIRCUIT_REPAIR_TIME = 5.0f;
-    public const int MAX_ENEMIES = 6;
-    public const float ENEMY_SPAWN_PERIOD = 5.0f;
+    public const int MAX_ENEMIES = 5;
+    public const float ENEMY_SPAWN_PERIOD = 8.0f;
 
     // Units per second: level 1 crosses a 27 unit wide screen in about 4.5 s
     public static float GetRunSpeedFromLevel(float level)
