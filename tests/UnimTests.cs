@@ -15,7 +15,7 @@ public class UnimTests
             SceneBuilder.Set(player, "UnimDataAsset", "Assets/Resources/UnimTest/Quad_data.txt");
             SceneBuilder.Set(player, "UnimFlagsAsset", "Assets/Resources/UnimTest/Quad_flags.txt");
         });
-        var s = new Session("UnimTest");
+        new Session("UnimTest");
         return Find<UnimPlayer>("Unim");
     }
 
