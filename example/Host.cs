@@ -28,7 +28,7 @@ public class Host
         SceneManager.LoadScene(scene);
     }
 
-    /// <summary>Runs one input line; false for a blank or comment line.</summary>
+    /// <summary>Runs one input line; false for a blank or comment line, or one without a frame count.</summary>
     public bool Play(string line)
     {
         string[] words = line.Split('#')[0].Split(new[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
@@ -36,7 +36,11 @@ public class Host
         {
             return false;
         }
-        int frames = int.Parse(words[0]);
+        if (!int.TryParse(words[0], out int frames))
+        {
+            Debug.LogWarning("Unknown input " + line);
+            return false;
+        }
         var held = new List<string>();
         float horizontal = 0f;
         for (int i = 1; i < words.Length; i++)
@@ -84,8 +88,14 @@ public class Host
             {
                 UnimPlayer player = GameObject.Find(name).GetComponent<UnimPlayer>();
                 Color[] colors = player.GetComponent<MeshFilter>().mesh.colors;
-                text.AppendLine(string.Format("{0}: {1} frame {2} colour {3}", name, player.CurrentAnimation == null ? "-" : player.CurrentAnimation.Name,
-                    player.CurrentFrame, colors.Length > 0 ? colors[0].ToString() : "-"));
+                text.Append(string.Format("{0}: {1} frame {2}", name, player.CurrentAnimation == null ? "-" : player.CurrentAnimation.Name,
+                    player.CurrentFrame));
+                // Each sprite's colour is its first vertex's
+                for (int i = 0; i < player.ImageNames.Count && i * 4 < colors.Length; i++)
+                {
+                    text.Append(string.Format(" | {0} {1}", player.ImageNames[i], colors[i * 4]));
+                }
+                text.AppendLine();
             }
             text.AppendLine("tracker at " + GameObject.Find("Tracker").transform.localPosition);
             return text.ToString();
@@ -106,6 +116,43 @@ public class Host
                 text.Append(" | " + part);
             }
         }
+        text.AppendLine();
+
+        text.Append("arena:");
+        foreach (EnemyController enemy in Object.FindObjectsOfType<EnemyController>())
+        {
+            UnimPlayer sprite = enemy.transform.Find("Sprite").GetComponent<UnimPlayer>();
+            text.Append(string.Format(" enemy {0} {1}", (Vector2)enemy.transform.position,
+                sprite.CurrentAnimation == null ? "-" : sprite.CurrentAnimation.Name));
+        }
+        Arena<BulletController>(text, "bullet");
+        Arena<GrenadeController>(text, "grenade");
+        Arena<GrenadeExplosionController>(text, "blast");
+        Arena<EnemyProjectileController>(text, "shot");
+        if (mech.transform.Find("ShieldSprite").GetComponent<SpriteRenderer>().enabled)
+        {
+            text.Append(" shield");
+        }
+        text.AppendLine(string.Format(" | camera at {0} | background at {1}", (Vector2)GameObject.Find("Main Camera").transform.position,
+            (Vector2)GameObject.Find("Background").transform.position));
+
+        text.Append("board:");
+        foreach (CircuitCell cell in Object.FindObjectsOfType<CircuitCell>())
+        {
+            if (cell.GetState() != CircuitState.IDLE)
+            {
+                text.Append(string.Format(" {0} {1}", cell.name, cell.GetState()));
+            }
+        }
         return text.AppendLine().ToString();
+    }
+
+    /// <summary>Appends the position of each T in the scene.</summary>
+    static void Arena<T>(StringBuilder text, string label) where T : Component
+    {
+        foreach (T thing in Object.FindObjectsOfType<T>())
+        {
+            text.Append(string.Format(" {0} {1}", label, (Vector2)thing.transform.position));
+        }
     }
 }

@@ -211,7 +211,8 @@ public static class LevelScene
         Box(Object("Feet", mech, 0f, -0.95f, "Player"), 1.4f, 0.3f);
         Box(Object("FeetAttackBox", mech, 0f, -1.1f, "PlayerAttack"), 1.6f, 0.6f, true);
         Box(Object("DashAttackBox", mech, 0.4f, 0f, "PlayerAttack"), 2.2f, 2f, true);
-        Sprite(Object("ShieldSprite", mech, 0f, 0.2f));
+        // Hidden until the shield charges
+        Sprite(Object("ShieldSprite", mech, 0f, 0.2f)).enabled = false;
         Object("PlayerRepairPs", mech).AddComponent<ParticleSystem>();
         controller.DashChargePS = Object("DashChargePS", mech).AddComponent<ParticleSystem>();
         controller.DashChargedPS = Object("DashChargedPS", mech).AddComponent<ParticleSystem>();

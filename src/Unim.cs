@@ -116,7 +116,8 @@ public class Unim : MonoBehaviour
 		mesh.triangles = triangles;
 	}
 
-	// White times the subtractive colours plus the additive ones, clamped to 0..1.
+	// White times the subtractive colours plus the additive ones. Not clamped: the drawn pixel is, so an additive
+	// colour still tells on a white sprite.
 	private Color SpriteColor(string spriteName)
 	{
 		Color c = Color.white * fillSubtractive;
@@ -124,7 +125,7 @@ public class Unim : MonoBehaviour
 		if (spriteSubtractive.TryGetValue(spriteName, out own)) { c = c * own; }
 		c = c + fillAdditive;
 		if (spriteAdditive.TryGetValue(spriteName, out own)) { c = c + own; }
-		return new Color(Mathf.Clamp01(c.r), Mathf.Clamp01(c.g), Mathf.Clamp01(c.b), Mathf.Clamp01(c.a));
+		return c;
 	}
 
 	public void SetAnimationFillColour(Color color, bool isAdditive, ColorOperationType operation = ColorOperationType.Overwrite)

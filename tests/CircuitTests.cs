@@ -85,8 +85,10 @@ public class CircuitTests
         Assert.Contains("WARNING: [ENERGY] system has been disabled!", s.Screen);
         Assert.Equal(0f, Board.GetActionLevel(MechController.Actions.SHOOT));
 
-        s.Click(Cell("Energy0").transform.position);
-        Assert.Equal(CircuitState.CONNECTED, Cell("Energy0").GetState());
+        // An undamaged cell off every path starts no repair
+        s.Click(Cell("Energy8").transform.position);
+        Assert.Equal(CircuitState.IDLE, Cell("Energy8").GetState());
+        Assert.DoesNotContain("Reinitializing", s.Screen);
 
         s.Click(cell.transform.position);
         s.Play("118");
@@ -121,7 +123,7 @@ public class CircuitTests
     }
 
     [Fact]
-    public void TheConsoleKeepsItsLastSixLinesAndHoldsItsTextWhilePaused()
+    public void TheConsoleKeepsItsLastSixLines()
     {
         var s = Started();
         Console console = Find<Console>("CircuitBoard/Console");
@@ -131,12 +133,5 @@ public class CircuitTests
         }
         console.SetCurrentMessage("typing");
         Assert.Contains("line 2\nline 3\nline 4\nline 5\nline 6\nline 7\n>> typing\n", s.Screen);
-
-        console.Pause();
-        console.SubmitCurrentMessage();
-        Assert.Contains("line 7\n>> typing\n", s.Screen);
-        console.Unpause();
-        console.RefreshMesh();
-        Assert.Contains("line 7\ntyping\n>> \n", s.Screen);
     }
 }

@@ -43,10 +43,14 @@ public class EnemyTests
     {
         var s = Started();
         EnemyController enemy = Enemy(4f);
-        enemy.maxHealth = 1f;
-        s.Play("30 Fire2", "30");
+        // Each hit knocks it back; only the hits together take its health
+        s.Play("1 Fire2");
+        for (int i = 0; i < 600 && Animation(enemy) != "Death"; i++)
+        {
+            s.Play("1 Fire2");
+        }
         Assert.Equal("Death", Animation(enemy));
-        Assert.True(enemy.transform.position.x > 4.2f);
+        Assert.True(enemy.transform.position.x > 10f);
         s.Play("40");
         Assert.Empty(All<EnemyController>());
         Assert.Contains("Intruders killed 1", s.Screen);

@@ -38,7 +38,8 @@ public class LevelTests
     [Fact]
     public void SoloStartsInSoloPilotMode()
     {
-        var s = Started("left");
+        var s = new Session();
+        s.Play("1 right", "1 left", "1 Return", "1", "1 Return", "1");
         Assert.Contains("Mech running in [SOLO PILOT] mode", s.Screen);
     }
 
@@ -118,8 +119,12 @@ public class LevelTests
         var s = Started();
         ParticleSystem gunBlast = Find<ParticleSystem>("Mech/BodySprite/GunArm/GunBarrel/GunBlastPS");
         gunBlast.Pause();
-        s.Play("1 Space", "1 Space", "1");
+        MechController controller = Mech.GetComponent<MechController>();
+        controller.enabled = false;
+        s.Play("1 Space", "1", "1 Space", "1");
+        Assert.False(TimeScaleManager.getInstance().GetIsPaused());
         Assert.True(gunBlast.isPaused);
+        Assert.False(controller.enabled);
     }
 
     [Fact]

@@ -150,18 +150,25 @@ public class MechTests
         Assert.Equal("AirStun", Body);
         Assert.Matches(@"WARNING: \[\w+\] system has been disabled!", s.Screen);
         Assert.Single(Board.m_cells, c => c.GetState() == CircuitState.DAMAGED);
-        for (int i = 0; i < 150; i++)
+        for (int i = 0; i < 150 && Body.Contains("Stun"); i++)
         {
             s.Play("1");
             flickered |= BodyColour.g < 0.9f;
         }
         Assert.True(flickered);
+        // Up after the stun but still invincible: a second shot damages nothing
+        Assert.False(Controller.OnHitByAttack(Vector2.zero));
+        s.Play("40");
+        Assert.Single(Board.m_cells, c => c.GetState() == CircuitState.DAMAGED);
         Assert.True(Mech.position.x > 1f);
         Assert.Equal("Idle", Body);
         Assert.Equal(Color.white, BodyColour);
         float x = Mech.position.x;
         s.Play("60 left");
         Assert.True(Mech.position.x < x - 4f);
+        // The enemy's next shot, after the invincibility, damages a second cell
+        Assert.Equal("AirStun", Body);
+        Assert.Equal(2, System.Array.FindAll(Board.m_cells, c => c.GetState() == CircuitState.DAMAGED).Length);
     }
 
     [Fact]

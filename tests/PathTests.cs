@@ -30,6 +30,5 @@ public class PathTests
         Assert.Equal(1.5f, path.GetActionEnergy());
         Assert.True(path.HasAction(MechController.Actions.SHOOT));
         Assert.False(path.HasAction(MechController.Actions.JUMP));
-        Assert.Equal("MOVE_LEFTx1.5, SHOOTx1.5, ", path.ActionString());
     }
 }

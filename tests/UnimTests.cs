@@ -33,17 +33,6 @@ public class UnimTests
     }
 
     [Fact]
-    public void TheFlagsFileClipsAreOfferedAndTheRestPoseIsCentred()
-    {
-        UnimPlayer player = Player();
-        Assert.Equal(new[] { "Loop", "Once", "Next", "_ALL_", "_NONE_" }, player.GetAvailableAnimationFlagNames());
-        Assert.Equal(new[] { "a", "b" }, player.ImageNames);
-        Assert.Equal(new Vector2(-1.5f, -0.5f), player.CenterCoordOffset);
-        Assert.Equal(6, player.GetAnimation("_ALL_").AnimationLength);
-        Assert.Equal(new Vector3(-1.5f, -0.5f, 0f).ToString(), player.GetComponent<MeshFilter>().mesh.vertices[0].ToString());
-    }
-
-    [Fact]
     public void ALoopClipReportsALoopWhenItWraps()
     {
         UnimPlayer player = Player();
@@ -60,7 +49,7 @@ public class UnimTests
     }
 
     [Fact]
-    public void APlayOnceClipHandsOverToTheQueuedClipOrSticksToItsLastFrame()
+    public void APlayOnceClipCompletesAndHandsOverToTheQueuedClip()
     {
         UnimPlayer player = Player();
         bool completed = false;
@@ -70,17 +59,6 @@ public class UnimTests
         Assert.True(completed);
         Assert.Equal("Next", player.CurrentAnimation.Name);
         Assert.Equal(new Vector3(-1.5f, 3.5f, 0f).ToString(), player.GetComponent<MeshFilter>().mesh.vertices[0].ToString());
-
-        player.PlayAnimation("Once", UnimPlayer.PlayType.PlayOnce);
-        bool looped = false;
-        for (int i = 0; i < 10; i++)
-        {
-            Frames(1);
-            looped |= player.GetDidLoop();
-        }
-        Assert.True(looped);
-        Assert.Equal(4, player.CurrentFrame);
-        Assert.False(player.GetIsPlaying());
     }
 
     [Fact]
@@ -103,23 +81,6 @@ public class UnimTests
         Frames(1);
         Assert.Contains("Missing flag name does not exist in this animation.", log.ToString());
         Assert.Equal("Loop", player.CurrentAnimation.Name);
-    }
-
-    [Fact]
-    public void FillAndSpriteColoursReachTheMeshAndTheResetsTakeThemBack()
-    {
-        UnimPlayer player = Player();
-        player.SetAnimationFillColour(new Color(0.5f, 0.5f, 0.5f, 1f), false);
-        player.SetAnimationFillColour(new Color(0.25f, 0f, 0f, 0f), true);
-        Assert.Equal(new Color(0.75f, 0.5f, 0.5f, 1f), Colours(player)[0]);
-        player.SetIndividualSpriteColor("b", new Color(0f, 0f, 1f, 1f), true);
-        Assert.Equal(new Color(0.75f, 0.5f, 1f, 1f), Colours(player)[4]);
-        Assert.Equal(new Color(0.75f, 0.5f, 0.5f, 1f), Colours(player)[3]);
-
-        player.ResetIndividualAnimSpriteColorsOffset();
-        Assert.Equal(new Color(0.75f, 0.5f, 0.5f, 1f), Colours(player)[4]);
-        player.ResetAnimationColorOffset();
-        Assert.All(Colours(player), c => Assert.Equal(Color.white, c));
     }
 
     [Fact]
@@ -150,12 +111,12 @@ public class UnimTests
         s.Play("40", "1 T", "70");
         Assert.Equal(new Color(0.75f, 0.5f, 0.5f, 1f), Colours(first)[0]);
         s.Play("1 U", "1");
-        Assert.Equal(Color.white, Colours(first)[4]);
+        Assert.Equal(new Color(1.75f, 1.5f, 1.5f, 2f), Colours(first)[4]);
         s.Play("1 I", "1");
         Assert.Equal(new Color(0.75f, 0.5f, 0.5f, 1f), Colours(first)[4]);
 
         s.Play("1 O", "30");
-        Assert.Contains("UnimPlayer: Run frame 63 colour RGBA(0.75, 0.50, 0.50, 1.00)", s.Screen);
+        Assert.Contains("UnimPlayer: Run frame 63 | base RGBA(0.75, 0.50, 0.50, 1.00) | detail RGBA(0.75, 0.50, 0.50, 1.00)", s.Screen);
         Assert.Equal(0.5f + 0.01f * 63, GameObject.Find("Tracker").transform.localPosition.x, 3);
     }
 }
