@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,8 +19,6 @@ public class Host
 
     public Host(string scene)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         ProjectSettings.Load();
         SceneManager.RegisterScene("Level", LevelScene.Build);
         SceneManager.RegisterScene("Sandbox", SandboxScene.Build);

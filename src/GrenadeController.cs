@@ -14,6 +14,7 @@ public class GrenadeController : MonoBehaviour
     private bool mOnGround;
     private float mRadius;
     private float mPower;
+    private bool mExploded;
 
     // Use this for initialization
     void Start ()
@@ -49,6 +50,14 @@ public class GrenadeController : MonoBehaviour
 
     private void Explode()
     {
+        // Destroy is deferred, so a second contact or the fuse in the same frame must not explode
+        // again.
+        if (mExploded)
+        {
+            return;
+        }
+        mExploded = true;
+
         GameObject explosion = GameObject.Instantiate(ExplosionPrefab);
         explosion.transform.position = transform.position;
         explosion.GetComponent<GrenadeExplosionController>().Explode(mRadius, mPower);

@@ -150,8 +150,8 @@ public class MechController : MonoBehaviour
         else
         {
             // The dash fires on release, not when the charge completes, so holding the button
-            // keeps the charge without dashing.
-            if (mDashChargeTimer >= Tuning.DASH_CHARGE_TIME)
+            // keeps the charge without dashing. A stun or death drops the charge without a dash.
+            if (mDashChargeTimer >= Tuning.DASH_CHARGE_TIME && !GetIsInHitState())
             {
                 mBodyAnimator.ResetAnimationColorOffset();
                 mNextMechState = MechState.Dash;
@@ -561,9 +561,10 @@ public class MechController : MonoBehaviour
             else if (!IsActionPressed(Actions.GRENADE))
             {
 
-                // The level check covers the grenade being unequipped mid-charge, since
-                // IsActionPressed then reads false, and cancels instead of throwing.
-                if(mGrenadeStateTimer > minChargeTime && GetActionLevel(Actions.GRENADE) > 0)
+                // The level and hit state checks cover the grenade being unequipped or the suit
+                // being hit mid-charge, since IsActionPressed then reads false, and cancel instead
+                // of throwing.
+                if(mGrenadeStateTimer > minChargeTime && GetActionLevel(Actions.GRENADE) > 0 && !GetIsInHitState())
                 {
                     ShootGrenade(mGrenadeStateTimer / chargeTime);
                     mNextGrenadeState = GrenadeArmState.Shooting;

@@ -102,8 +102,8 @@ public class Pausable : MonoBehaviour
 
         // particles writearound
         for(int _i = 0; _i < m_particles.Length; _i++) {
-            // A system that was already paused stays paused on resume instead of being started.
-            m_wasParticlePaused[_i] = m_particles[_i].isPaused;
+            // A system that was not playing (paused, stopped or finished) is not started on resume.
+            m_wasParticlePaused[_i] = !m_particles[_i].isPlaying;
             m_particles[_i].Pause();
         }
 

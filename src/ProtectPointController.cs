@@ -69,10 +69,10 @@ public class ProtectPointController : MonoBehaviour
         if(mHealth <= 0) {
             mHealth = 0;
             mHitbox.enabled = false;
-            if(_oldHealthRatio > 0) {
+            if(_oldHealthRatio > 0 && circuitBoard) {
                 circuitBoard.m_console.SubmitMessage("<"+name+"> has been destroyed!");
             }
-        } else {
+        } else if(circuitBoard) {
             // Each hit is 5% with max 20, so at most one threshold is crossed per hit and else-if
             // loses nothing.
             if(_oldHealthRatio > 75 && _newHealthRatio <= 75) {
@@ -95,6 +95,9 @@ public class ProtectPointController : MonoBehaviour
         mHealth = Mathf.Min(mHealth, mMaxHealth);
         float _newHealthRatio = 100f * mHealth/mMaxHealth;  
 
+        if(!circuitBoard) {
+            return;
+        }
         if(_oldHealthRatio < 100 && _newHealthRatio >= 100) {
             circuitBoard.m_console.SubmitMessage("<"+name+"> fully repairing!");
         } else if(_oldHealthRatio < 75 && _newHealthRatio >= 75) {

@@ -52,7 +52,7 @@ public class Unim : MonoBehaviour
 		}
 		else
 		{
-			string[] lines = data.text.Split('\n');
+			string[] lines = data.text.Trim().Split('\n');
 			ImageNames.AddRange(lines[0].Trim().Split(','));
 			unimAnim.spriteVertexTransforms = new Vector2[lines.Length - 1][];
 			for (int i = 1; i < lines.Length; i++)

@@ -187,6 +187,7 @@ public class UnimPlayer : Unim
 							else
 							{
 								StickCurrentAnimationToLastFrame();
+								RunAnimationCompleteDelegates(oldAnim);
 							}
 						}
 						else
@@ -208,6 +209,7 @@ public class UnimPlayer : Unim
 							// didLoop is also set when a PlayOnce clip ends with nothing queued,
 							// so callers see completion as a loop.
 							didLoop = true;
+							RunAnimationCompleteDelegates(oldAnim);
 						}
 						break;
 					case PlayType.SingleFrame:
@@ -353,11 +355,11 @@ public class UnimPlayer : Unim
 			if (unimFlags != null)
 			{
 				//Handle python created text file coordinates.
-				string[] coords = unimFlags.text.Split('\n');
+				string[] coords = unimFlags.text.Trim().Split('\n');
 				for (int i = 0; i < coords.Length; i++)
 				{
-					// Each line must read "name,startFrame,length". A blank line, such as a
-					// trailing newline, makes int.Parse or valPair[1] throw, and a duplicate name
+					// Each line must read "name,startFrame,length". A trailing newline is trimmed;
+					// a blank line inside makes int.Parse or valPair[1] throw, and a duplicate name
 					// makes Add throw.
 					string[] valPair = coords[i].Split(',');
 					animationSequenceByAnimationFlag.Add(valPair[0], new AnimationFrameSequence(int.Parse(valPair[1]), int.Parse(valPair[2])));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class UnimTracker : MonoBehaviour
@@ -54,8 +55,8 @@ public class UnimTracker : MonoBehaviour
             }
             if (trackScale)
             {
-                tmpVec3.x = tmpTrackData.scale.x;
-                tmpVec3.y = tmpTrackData.scale.y;
+                tmpVec3.x = tmpTrackData.scale.x * scaleOffset.x;
+                tmpVec3.y = tmpTrackData.scale.y * scaleOffset.y;
                 // Only X and Y of the scale are tracked. Z keeps the current local scale.
                 tmpVec3.z = transform.localScale.z;
                 transform.localScale = tmpVec3;
@@ -75,16 +76,17 @@ public class UnimTracker : MonoBehaviour
 		//Handle text file coordinates.
 		if (trackCSV != null) 
 		{
-			string[] coords = trackCSV.ToString().Split('\n');
+			string[] coords = trackCSV.ToString().Trim().Split('\n');
+			CultureInfo invariant = CultureInfo.InvariantCulture;
 			for (int i = 0; i < coords.Length; i++) 
 			{
 				string[] valPair = coords[i].Split(',');
-				// Each row must read "frame,x,y,z,scaleX,scaleY,rotationZ". A blank trailing line
-				// or a repeated frame number makes this throw. float.Parse follows the current
-				// culture.
-				trackDataByFrame.Add(int.Parse(valPair[0]), new TrackData(new Vector3(float.Parse(valPair[1]) + unim.CenterCoordOffset.x, float.Parse(valPair[2]) + unim.CenterCoordOffset.y, float.Parse(valPair[3])),
-                                                                new Vector3(float.Parse(valPair[4]), float.Parse(valPair[5]), 1),
-                                                                new Vector3(0, 0, float.Parse(valPair[6]))));
+				// Each row must read "frame,x,y,z,scaleX,scaleY,rotationZ" with dot decimals. A
+				// trailing newline is trimmed; a blank line inside or a repeated frame number makes
+				// this throw.
+				trackDataByFrame.Add(int.Parse(valPair[0]), new TrackData(new Vector3(float.Parse(valPair[1], invariant) + unim.CenterCoordOffset.x, float.Parse(valPair[2], invariant) + unim.CenterCoordOffset.y, float.Parse(valPair[3], invariant)),
+                                                                new Vector3(float.Parse(valPair[4], invariant), float.Parse(valPair[5], invariant), 1),
+                                                                new Vector3(0, 0, float.Parse(valPair[6], invariant))));
 			}
 		}
 		else

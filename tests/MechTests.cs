@@ -69,6 +69,7 @@ public class MechTests
         GrenadeController grenade = Assert.Single(All<GrenadeController>());
         s.Play("100");
         EnemyController enemy = Enemy(grenade.transform.position.x + 0.5f);
+        Enemy(grenade.transform.position.x + 0.5f);
         s.Play("2");
         Assert.Empty(All<GrenadeController>());
         Assert.Single(All<GrenadeExplosionController>());
@@ -80,6 +81,12 @@ public class MechTests
 
         s.Play("200 Fire2");
         Assert.Single(All<GrenadeController>());
+
+        // A hit after more than a second of charge drops the grenade without a throw.
+        s.Play("130", "70 Fire2");
+        Assert.True(Controller.OnHitByAttack(Vector2.zero));
+        s.Play("1 Fire2", "1");
+        Assert.Empty(All<GrenadeController>());
     }
 
     [Fact]
@@ -98,7 +105,12 @@ public class MechTests
         Assert.True(enemy.transform.position.y > 0.8f);
         Assert.Equal("Idle", Body);
         Assert.InRange(Mech.position.x, 5f, 7f);
+
+        // A hit while a full charge is held drops it: the stun is not cut short by a dash.
+        s.Play("70 Fire1");
         Assert.True(Controller.OnHitByAttack(Vector2.zero));
+        s.Play("3 Fire1", "3");
+        Assert.Equal("AirStun", Body);
     }
 
     [Fact]

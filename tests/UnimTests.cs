@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,7 +50,7 @@ public class UnimTests
     }
 
     [Fact]
-    public void APlayOnceClipCompletesAndHandsOverToTheQueuedClip()
+    public void APlayOnceClipCompletesAloneOrHandsOverToTheQueuedClip()
     {
         UnimPlayer player = Player();
         bool completed = false;
@@ -59,6 +60,13 @@ public class UnimTests
         Assert.True(completed);
         Assert.Equal("Next", player.CurrentAnimation.Name);
         Assert.Equal(new Vector3(-1.5f, 3.5f, 0f).ToString(), player.GetComponent<MeshFilter>().mesh.vertices[0].ToString());
+
+        // With nothing queued the clip still completes, holding its last frame.
+        completed = false;
+        player.PlayAnimation("Once", UnimPlayer.PlayType.PlayOnce, 0, -1, null, () => completed = true);
+        Frames(7);
+        Assert.True(completed);
+        Assert.False(player.GetIsPlaying());
     }
 
     [Fact]
@@ -86,7 +94,17 @@ public class UnimTests
     [Fact]
     public void TheSandboxKeysPlayFadeAndColourItsUnimsAndTheTrackerFollows()
     {
+        // The tracker's CSV, which ends with a newline, is read whole with dot decimals whatever
+        // the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        var log = new StringWriter();
+        TextWriter error = System.Console.Error;
+        System.Console.SetError(log);
         var s = new Session("Sandbox");
+        System.Console.SetError(error);
+        CultureInfo.CurrentCulture = culture;
+        Assert.DoesNotContain("Exception", log.ToString());
         Assert.Contains("-FLAGS LIST-\n\nIdle\nAttack01\nAttack02\nAttack03\nAttack04\nAttack05\nRun\nJump\n_ALL_\n_NONE_\nUnimPlayer: _ALL_", s.Screen);
         UnimPlayer first = Find<UnimPlayer>("UnimPlayer");
         UnimPlayer second = Find<UnimPlayer>("UnimPlayer2");

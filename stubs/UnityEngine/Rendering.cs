@@ -126,20 +126,29 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         [System.NonSerialized] private bool m_paused;
+        [System.NonSerialized] private bool m_playing;
 
         public bool isPaused
         {
             get { return m_paused; }
         }
 
+        // A system starts stopped, as with Play On Awake off.
+        public bool isPlaying
+        {
+            get { return m_playing; }
+        }
+
         public void Play()
         {
             m_paused = false;
+            m_playing = true;
         }
 
         public void Pause()
         {
             m_paused = true;
+            m_playing = false;
         }
 
         public void Emit(int count)
