@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,7 +51,7 @@ public class Host
             else if (word.StartsWith("@"))
             {
                 string[] xy = word.Substring(1).Split(',');
-                Input.mousePosition = new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0f);
+                Input.mousePosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
             }
             else if (word == "Fire1" || word == "Fire2" || System.Enum.TryParse(word, out KeyCode _))
             {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +45,7 @@ public class Session
     public static string At(Vector2 world)
     {
         Vector2 screen = LevelScene.BoardToScreen(world.x - LevelScene.BoardCentre.x, world.y - LevelScene.BoardCentre.y);
-        return "@" + screen.x + "," + screen.y;
+        return "@" + screen.x.ToString(CultureInfo.InvariantCulture) + "," + screen.y.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Screen
