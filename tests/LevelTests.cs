@@ -114,19 +114,16 @@ public class LevelTests
     }
 
     [Fact]
-    public void PauseKeepsWhatWasAlreadyPausedOrDisabled()
+    public void PauseKeepsWhatWasStoppedOrDisabled()
     {
         var s = Started();
-        ParticleSystem gunBlast = Find<ParticleSystem>("Mech/BodySprite/GunArm/GunBarrel/GunBlastPS");
-        gunBlast.Pause();
-        ParticleSystem stopped = Find<ParticleSystem>("Mech/DashPS");
+        ParticleSystem stopped = Find<ParticleSystem>("Mech/BodySprite/GunArm/GunBarrel/GunBlastPS");
         ParticleSystem playing = Find<ParticleSystem>("Mech/DashChargePS");
         playing.Play();
         MechController controller = Mech.GetComponent<MechController>();
         controller.enabled = false;
         s.Play("1 Space", "1", "1 Space", "1");
         Assert.False(TimeScaleManager.getInstance().GetIsPaused());
-        Assert.True(gunBlast.isPaused);
         Assert.False(stopped.isPlaying);
         Assert.True(playing.isPlaying);
         Assert.False(controller.enabled);

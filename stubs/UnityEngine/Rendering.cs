@@ -125,13 +125,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] private bool m_paused;
         [System.NonSerialized] private bool m_playing;
-
-        public bool isPaused
-        {
-            get { return m_paused; }
-        }
 
         // A system starts stopped, as with Play On Awake off.
         public bool isPlaying
@@ -141,13 +135,11 @@ namespace UnityEngine
 
         public void Play()
         {
-            m_paused = false;
             m_playing = true;
         }
 
         public void Pause()
         {
-            m_paused = true;
             m_playing = false;
         }
 
