@@ -35,7 +35,7 @@ public class BulletController : MonoBehaviour
 
         // A random vertical speed in [-1, 1] spreads shots. dir scales the horizontal speed, so
         // dir -1 with Speed 10 gives x = -10.
-        float randY = (float)Random.Range(-1.0f, 1.0f);
+        float randY = Random.Range(-1.0f, 1.0f);
         mBody.velocity = new Vector2(Speed * dir, randY);
         mDeadTime = -1.0f;
     }

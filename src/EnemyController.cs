@@ -185,7 +185,7 @@ public class EnemyController : MonoBehaviour
             if (mAnimator.GetDidLoop())
             {
                 // Count is decremented with true for a kill, unlike the false used by recycling.
-                GameObject deathps = (GameObject)Instantiate(deathPS, gameObject.transform.position, Quaternion.identity);
+                Instantiate(deathPS, gameObject.transform.position, Quaternion.identity);
                 mLevel.DecrementEnemyCount(true);
                 Destroy(gameObject);
             }

@@ -501,7 +501,7 @@ public class MechController : MonoBehaviour
 
         // Unlike the body state, the gun state is applied at the end of its own update, so a new
         // state's entry frame is the next frame.
-        mGunStateTimer += TimeScaleManager.getInstance().GetDeltaTime(); ;
+        mGunStateTimer += TimeScaleManager.getInstance().GetDeltaTime();
         if (mNextGunState != mGunState)
         {
             mGunState = mNextGunState;
@@ -590,7 +590,7 @@ public class MechController : MonoBehaviour
             }
         }
 
-        mGrenadeStateTimer += TimeScaleManager.getInstance().GetDeltaTime(); ;
+        mGrenadeStateTimer += TimeScaleManager.getInstance().GetDeltaTime();
         if (mNextGrenadeState != mGrenadeState)
         {
             mGrenadeState = mNextGrenadeState;

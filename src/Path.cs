@@ -9,8 +9,8 @@ public class Path
     private ButtonType m_buttonType;
 
     /// <summary>
-    /// Indexed by MechController.Actions with a fixed size of 8, so that enum's values must stay
-    /// within 0..7.
+    /// Indexed by MechController.Actions, sized by its TOTAL, so the actions' values must run from
+    /// 0 to TOTAL - 1.
     /// </summary>
     private int[] m_actionCounts; // how many different action cells do we have?
     private int m_energyCount;
@@ -27,7 +27,7 @@ public class Path
         m_button = null;
         m_buttonType = ButtonType.NONE;
 
-        m_actionCounts = new int[8];
+        m_actionCounts = new int[(int)MechController.Actions.TOTAL];
         m_energyCount = 0;
 
         m_cells = new CircuitCell[MAX_CELLS];
@@ -43,7 +43,7 @@ public class Path
         m_button = null;
         m_buttonType = ButtonType.NONE;
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < (int)MechController.Actions.TOTAL; i++)
         {
             m_actionCounts[i] = 0;
         }
@@ -108,7 +108,7 @@ public class Path
     {
         int count = 0;
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < (int)MechController.Actions.TOTAL; i++)
         {
             if (m_actionCounts[i] > 0)
                 count++;
@@ -188,7 +188,7 @@ public class Path
         }
         
         float actionEnergy = GetActionEnergy();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < (int)MechController.Actions.TOTAL; i++)
         {
             if (m_actionCounts[i] > 0)
             {
